@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using GeneXus.Data;
 using GeneXus.Data.NTier;
-using GeneXus.Reorg;
 using GeneXus.Application;
 using GeneXus.Procedure;
 using GeneXus.Utils;

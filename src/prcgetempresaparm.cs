@@ -8,8 +8,6 @@ namespace GeneXus.Programs {
    using GeneXus.Utils;
    using System.Xml.Serialization;
    using System.Threading;
-   using GeneXus.XML;
-   using GeneXus.Resources;
    /// <summary>
    /// Cursor definitions for reading one company parameter by code.
    /// </summary>

@@ -7,8 +7,6 @@ namespace GeneXus.Programs {
    using GeneXus.Utils;
    using System.Xml.Serialization;
    using System.Threading;
-   using GeneXus.XML;
-   using GeneXus.Resources;
    /// <summary>
    /// Writes a text string to a file, replacing any file already there.
    /// </summary>

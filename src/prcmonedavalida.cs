@@ -7,8 +7,6 @@ namespace GeneXus.Programs {
    using GeneXus.Utils;
    using System.Xml.Serialization;
    using System.Threading;
-   using GeneXus.XML;
-   using GeneXus.Resources;
    /// <summary>
    /// Checks a currency code against the values of the domain. It reports true when the code is
    /// rejected.

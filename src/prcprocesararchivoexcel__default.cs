@@ -7,8 +7,6 @@ namespace GeneXus.Programs {
    using GeneXus.Procedure;
    using GeneXus.Utils;
    using System.Xml.Serialization;
-   using GeneXus.XML;
-   using GeneXus.Resources;
    /// <summary>
    /// Supplies the SQL, parameter layouts and column mappings for the eight cursors used while
    /// importing a spreadsheet of invoices. The index of each cursor is the contract: getCursors,
