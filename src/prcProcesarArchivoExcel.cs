@@ -293,12 +293,12 @@ namespace GeneXus.Programs {
                A143CAESerie = P00BV5_A143CAESerie[0];
                if ( A149CAEUAS == 0 )
                {
-                  // The number left in a range is the upper bound minus the lower bound while
-                  // nothing has been used, and the upper bound minus the last used number
-                  // afterwards. For example, a range from 1 to 100 gives 99 when unused, and 60
-                  // when the last used number is 40. The results of all ranges returned are added
+                  // The numbers left in a range are all of them, bounds included, while nothing
+                  // has been used, and the upper bound minus the last used number afterwards.
+                  // For example, a range from 1 to 100 gives 100 when unused, and 60 when the
+                  // last used number is 40. The results of all ranges returned are added
                   // together.
-                  AV38disponibles = (int)(AV38disponibles+A145CAEHNro-A144CAEDNro);
+                  AV38disponibles = (int)(AV38disponibles+A145CAEHNro-A144CAEDNro+1);
                }
                else
                {
@@ -307,10 +307,10 @@ namespace GeneXus.Programs {
                pr_default.readNext(3);
             }
             pr_default.close(3);
-            // The row counter has already moved past the empty row that ended the loop. For
-            // example, data in rows 2 to 11 ends with the counter at 13, and 13 is compared with
-            // the total available.
-            if ( AV17fila > AV38disponibles )
+            // The row counter has already moved past the empty row that ended the loop, so the
+            // rows read are the counter less 3. For example, data in rows 2 to 11 ends with the
+            // counter at 13, and 10 is compared with the total available.
+            if ( AV17fila - 3 > AV38disponibles )
             {
                AV30ArchivoExcelOk = 0;
                AV31ArchivoExcelError = "No existen suficientes CAES disponibles";
