@@ -101,10 +101,6 @@ namespace GeneXus.Programs {
 
       public void cleanup( )
       {
-         if ( IsMain )
-         {
-            context.CloseConnections();
-         }
          exitApplication();
       }
 

@@ -62,7 +62,6 @@ namespace GeneXus.Data.NTier {
 
    public class CursorDef
    {
-      public string Name { get; }
       public string Statement { get; }
       public Object[] Parameters { get; }
 
@@ -85,7 +84,6 @@ namespace GeneXus.Data.NTier {
                         GxErrorMask errorMask ,
                         Object[] parameters )
       {
-         Name = name;
          Statement = statement;
          Parameters = parameters;
       }
