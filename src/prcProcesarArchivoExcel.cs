@@ -165,6 +165,7 @@ namespace GeneXus.Programs {
                      }
                   }
                }
+               AV16excelDocument.Close();
                // The file record's outcome mirrors the flag after the passes. A success keeps the
                // error text the record already had, because only the failure branches assign it.
                if ( AV30ArchivoExcelOk == 0 )

@@ -28,10 +28,15 @@ namespace GeneXus.Programs {
          // Opening the file throws on a bad path or missing access. Nothing here catches that, so
          // the exception reaches the caller.
          System.IO.StreamWriter writer = new System.IO.StreamWriter(AV10filename, append, outputFileEncoding);
-         writer.Write( AV11xml);
-         // Close flushes the buffered text to disk. It is not reached if Write throws, so the
-         // handle stays open until it is collected.
-         writer.Close();
+         try
+         {
+            writer.Write( AV11xml);
+         }
+         finally
+         {
+            // Close flushes the buffered text to disk, and releases the file when Write throws.
+            writer.Close();
+         }
       }
 
       private bool AV8Error ;

@@ -38,6 +38,14 @@ namespace GeneXus.Office {
       }
 
       /// <summary>
+      /// Releases the workbook. Its file was read whole and closed by Open.
+      /// </summary>
+      public void Close( )
+      {
+         sheet = null;
+      }
+
+      /// <summary>
       /// The cell as stored: a text cell's string, a numeric cell's number in invariant culture
       /// (so a date cell gives its serial number), and "" for an empty or missing cell.
       /// </summary>
