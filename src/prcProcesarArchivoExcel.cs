@@ -213,7 +213,7 @@ namespace GeneXus.Programs {
             {
                if (true) break;
             }
-            System.Console.WriteLine(StringUtil.Str( (decimal)(AV17fila), 8, 0));
+            System.Console.WriteLine(StringUtil.Str( AV17fila, 8, 0));
             System.Console.WriteLine(StringUtil.Trim( AV16excelDocument.get_Cells(AV17fila, 1, 1, 1).Text));
             // The OFFICE parameter selects the date parser. Only a trimmed value of exactly "S"
             // uses the first one, and any other value, including an empty one, uses the POI
@@ -272,7 +272,7 @@ namespace GeneXus.Programs {
                   }
                }
             }
-            AV17fila = (int)(AV17fila+1);
+            AV17fila = AV17fila+1;
          }
          // The number-range and certificate checks run once per validation pass, after every row
          // has been read, so they apply to the file as a whole.
@@ -299,11 +299,11 @@ namespace GeneXus.Programs {
                   // For example, a range from 1 to 100 gives 100 when unused, and 60 when the
                   // last used number is 40. The results of all ranges returned are added
                   // together.
-                  AV38disponibles = (int)(AV38disponibles+A145CAEHNro-A144CAEDNro+1);
+                  AV38disponibles = AV38disponibles+A145CAEHNro-A144CAEDNro+1;
                }
                else
                {
-                  AV38disponibles = (int)(AV38disponibles+A145CAEHNro-A149CAEUAS);
+                  AV38disponibles = AV38disponibles+A145CAEHNro-A149CAEUAS;
                }
                pr_default.readNext(3);
             }
@@ -488,7 +488,7 @@ namespace GeneXus.Programs {
             A415CotizacionMoneda = P00BV8_A415CotizacionMoneda[0];
             A417CotizacionTipoCambio = P00BV8_A417CotizacionTipoCambio[0];
             AV49GXLvl235 = 1;
-            if ( ! ( A417CotizacionTipoCambio > Convert.ToDecimal( 0 )) )
+            if ( ! ( A417CotizacionTipoCambio > 0) )
             {
                AV30ArchivoExcelOk = 0;
                AV31ArchivoExcelError = "No existe una cotizaciòn valida para la fecha " + context.localUtil.DToC( AV15FEIDDocFchEmis, 2, "/") + " y tipo de moneda " + AV24FETOTTpoMoneda;

@@ -22,7 +22,7 @@ namespace GeneXus.Programs {
       private void S111( )
       {
          /* 'START' Routine */
-         if ( ((System.Collections.ArrayList)(gxdomaincfe_dgi_gub_uytipmontype.getValues())).IndexOf(StringUtil.RTrim( AV8tpoMoneda))>=0 )
+         if ( gxdomaincfe_dgi_gub_uytipmontype.getValues().IndexOf(StringUtil.RTrim( AV8tpoMoneda))>=0 )
          {
             AV9error = false;
          }

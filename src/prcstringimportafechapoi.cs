@@ -28,7 +28,7 @@ namespace GeneXus.Programs {
       private void executePrivate( )
       {
          AV10serie = NumberUtil.Val( AV8texto, ".");
-         if ( ( AV10serie > Convert.ToDecimal( 0 ) ) && ( (double)(AV10serie) < DateTime.MaxValue.ToOADate() ) )
+         if ( ( AV10serie > 0 ) && ( (double)(AV10serie) < DateTime.MaxValue.ToOADate() ) )
          {
             AV9fecha = DateTime.FromOADate( (double)(AV10serie)).Date;
          }

@@ -201,7 +201,7 @@ namespace GeneXus.Programs {
          if ( pr_default.getStatus(2) != 101 )
          {
             AV15FEIDDocSerie = P00BY4_A143CAESerie[0];
-            AV14FEIDDocNro = ( P00BY4_A149CAEUAS[0] == 0 ) ? P00BY4_A144CAEDNro[0] : (int)(P00BY4_A149CAEUAS[0]+1);
+            AV14FEIDDocNro = ( P00BY4_A149CAEUAS[0] == 0 ) ? P00BY4_A144CAEDNro[0] : P00BY4_A149CAEUAS[0]+1;
             /* Using cursor P00BY5 */
             pr_default.execute(3, new Object[] {AV14FEIDDocNro, AV8EmpresaId, (short)101, AV15FEIDDocSerie, P00BY4_A144CAEDNro[0]});
             pr_default.close(3);
