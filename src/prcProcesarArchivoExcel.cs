@@ -197,9 +197,8 @@ namespace GeneXus.Programs {
       protected void S1160( )
       {
          returnInSub = false;
-         GXt_char1 = AV40OFFICE;
-         new GeneXus.Programs.prcgetparm(context ).execute( "OFFICE", out  GXt_char1) ;
-         AV40OFFICE = StringUtil.Trim( GXt_char1);
+         new GeneXus.Programs.prcgetparm(context ).execute( "OFFICE", out  AV40OFFICE) ;
+         AV40OFFICE = StringUtil.Trim( AV40OFFICE);
          AV17fila = 2;
          // Row 1 is skipped. Row 2 is always read, and reading continues while the ID read from
          // the previous row is not empty, so the first row with an empty ID column ends the pass.
@@ -220,15 +219,11 @@ namespace GeneXus.Programs {
             // variant.
             if ( StringUtil.StrCmp(AV40OFFICE, "S") == 0 )
             {
-               GXt_date2 = AV15FEIDDocFchEmis;
-               new GeneXus.Programs.prcstringimportafecha(context ).execute(  StringUtil.Trim( AV16excelDocument.get_Cells(AV17fila, 1, 1, 1).Text), out  GXt_date2) ;
-               AV15FEIDDocFchEmis = GXt_date2;
+               new GeneXus.Programs.prcstringimportafecha(context ).execute(  StringUtil.Trim( AV16excelDocument.get_Cells(AV17fila, 1, 1, 1).Text), out  AV15FEIDDocFchEmis) ;
             }
             else
             {
-               GXt_date2 = AV15FEIDDocFchEmis;
-               new GeneXus.Programs.prcstringimportafechapoi(context ).execute(  StringUtil.Trim( AV16excelDocument.get_Cells(AV17fila, 1, 1, 1).Text), out  GXt_date2) ;
-               AV15FEIDDocFchEmis = GXt_date2;
+               new GeneXus.Programs.prcstringimportafechapoi(context ).execute(  StringUtil.Trim( AV16excelDocument.get_Cells(AV17fila, 1, 1, 1).Text), out  AV15FEIDDocFchEmis) ;
             }
             AV18FERECRznSocRecep = StringUtil.Trim( AV16excelDocument.get_Cells(AV17fila, 2, 1, 1).Text);
             AV19FERECDirRecep = StringUtil.Trim( AV16excelDocument.get_Cells(AV17fila, 3, 1, 1).Text);
@@ -476,8 +471,7 @@ namespace GeneXus.Programs {
          // The exchange rate is searched from midnight of the day before the emission date up to
          // that date. Only the first row returned is checked, and it must have a rate greater than
          // zero.
-         GXt_dtime3 = DateTimeUtil.ResetTime( AV15FEIDDocFchEmis ) ;
-         AV39CotizacionFecha = DateTimeUtil.ResetTime( DateTimeUtil.TAdd(GXt_dtime3, -(86400)));
+         AV39CotizacionFecha = DateTimeUtil.ResetTime( DateTimeUtil.TAdd(DateTimeUtil.ResetTime( AV15FEIDDocFchEmis ), -86400));
          AV49GXLvl235 = 0;
          /* Using cursor P00BV8 */
          pr_default.execute(6, new Object[] {AV24FETOTTpoMoneda, AV39CotizacionFecha, AV15FEIDDocFchEmis});
@@ -542,7 +536,6 @@ namespace GeneXus.Programs {
       public override void initialize( )
       {
          AV31ArchivoExcelError = "";
-         scmdbuf = "";
          P00BV2_A103FECabEstadoFactura = new string[] {""} ;
          P00BV2_n103FECabEstadoFactura = new bool[] {false} ;
          P00BV2_A1EmpresaId = new long[1] ;
@@ -565,10 +558,8 @@ namespace GeneXus.Programs {
          A575ArchivoExcelArchivo = "";
          AV16excelDocument = new ExcelDocumentI();
          AV40OFFICE = "";
-         GXt_char1 = "";
          AV23FEFacturaIDUnico = "";
          AV15FEIDDocFchEmis = DateTime.MinValue;
-         GXt_date2 = DateTime.MinValue;
          AV18FERECRznSocRecep = "";
          AV19FERECDirRecep = "";
          AV20FERECCiudadRecep = "";
@@ -609,7 +600,6 @@ namespace GeneXus.Programs {
          A321FEFacturaIdUnico = "";
          AV35FECabEstadoFactura = "";
          AV39CotizacionFecha = DateTime.MinValue;
-         GXt_dtime3 = DateTime.MinValue;
          P00BV8_A418CotizacionFechaReal = new DateTime[] {DateTime.MinValue} ;
          P00BV8_A416CotizacionFecha = new DateTime[] {DateTime.MinValue} ;
          P00BV8_A415CotizacionMoneda = new string[] {""} ;
@@ -653,8 +643,6 @@ namespace GeneXus.Programs {
          // Today's date is fixed once per run. The number-range and certificate cursors compare
          // against this date and not the clock at query time.
          Gx_date = DateTimeUtil.Today( context);
-         /* GeneXus formulas. */
-         Gx_date = DateTimeUtil.Today( context);
          context.Gx_err = 0;
       }
 
@@ -680,16 +668,12 @@ namespace GeneXus.Programs {
       private decimal AV27DETCantidad ;
       private decimal AV29DETPrecioUnitario ;
       private decimal A417CotizacionTipoCambio ;
-      private string scmdbuf ;
       private string A103FECabEstadoFactura ;
-      private string GXt_char1 ;
       private string AV35FECabEstadoFactura ;
       private DateTime A346CertificadoFechaInicio ;
       private DateTime A347CertificadoFechaFin ;
-      private DateTime GXt_dtime3 ;
       private DateTime A2FEFechaAlta ;
       private DateTime AV15FEIDDocFchEmis ;
-      private DateTime GXt_date2 ;
       private DateTime Gx_date ;
       private DateTime A148CAEFVD ;
       private DateTime A147CAEFA ;

@@ -75,7 +75,6 @@ namespace GeneXus.Programs {
    {
       public override void initialize( )
       {
-         scmdbuf = "";
          P005I2_A410EmpresaParametroCode = new string[] {""} ;
          P005I2_A1EmpresaId = new long[1] ;
          P005I2_A411EmpresaParametroValor = new string[] {""} ;
@@ -101,7 +100,6 @@ namespace GeneXus.Programs {
       private short AV13GXLvl2 ;
       private long AV10empresaId ;
       private long A1EmpresaId ;
-      private string scmdbuf ;
       private string AV8parametroCode ;
       private string AV9ParametroValor ;
       private string A410EmpresaParametroCode ;
