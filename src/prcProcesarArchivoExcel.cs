@@ -188,7 +188,7 @@ namespace GeneXus.Programs {
             pr_default.close(2);
             dsDefault.SmartCacheProvider.SetUpdated("ArchivoExcel");
             /* Exit For each command. Update data (if necessary), close cursors & exit. */
-            if (true) break;
+            break;
          }
          pr_default.close(1);
          cleanup();
@@ -210,7 +210,7 @@ namespace GeneXus.Programs {
             // error message set is the one that is kept.
             if ( AV30ArchivoExcelOk != 1 )
             {
-               if (true) break;
+               break;
             }
             System.Console.WriteLine(StringUtil.Str( AV17fila, 8, 0));
             System.Console.WriteLine(StringUtil.Trim( AV16excelDocument.get_Cells(AV17fila, 1, 1, 1).Text));
@@ -488,7 +488,7 @@ namespace GeneXus.Programs {
                AV31ArchivoExcelError = "No existe una cotizaciòn valida para la fecha " + context.localUtil.DToC( AV15FEIDDocFchEmis, 2, "/") + " y tipo de moneda " + AV24FETOTTpoMoneda;
             }
             /* Exit For each command. Update data (if necessary), close cursors & exit. */
-            if (true) break;
+            break;
          }
          pr_default.close(6);
          // When no rate row is found, this is the same failure as a zero rate and gives the same

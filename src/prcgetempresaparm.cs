@@ -218,7 +218,7 @@ namespace GeneXus.Programs {
             AV13GXLvl2 = 1;
             AV9ParametroValor = A411EmpresaParametroValor;
             /* Exit For each command. Update data (if necessary), close cursors & exit. */
-            if (true) break;
+            break;
          }
          pr_default.close(0);
          // No row matched, so an empty string is returned explicitly.

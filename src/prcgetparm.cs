@@ -93,7 +93,7 @@ namespace GeneXus.Programs {
             A413ParametroValor = P005J2_A413ParametroValor[0];
             AV9ParametroValor = A413ParametroValor;
             /* Exit For each command. Update data (if necessary), close cursors & exit. */
-            if (true) break;
+            break;
          }
          pr_default.close(0);
          cleanup();

@@ -166,7 +166,7 @@ namespace GeneXus.Programs {
                S111 ();
             }
             /* Exit For each command. Update data (if necessary), close cursors & exit. */
-            if (true) break;
+            break;
          }
          pr_default.close(0);
          cleanup();
