@@ -145,7 +145,7 @@ namespace GeneXus.Programs {
          /* Using cursor P00BX2 */
          pr_default.execute(0, new Object[] {AV8empresaId, Gx_date});
          // MAX gives one row, empty when the company has no header that day.
-         AV22FECabId = (long)(P00BX2_A3FECabId[0]+1);
+         AV22FECabId = P00BX2_A3FECabId[0]+1;
          pr_default.close(0);
          /* Using cursor P00BX3 */
          pr_default.execute(1, new Object[] {AV8empresaId, Gx_date, AV22FECabId, "PF", AV9FEIDDocFchEmis, AV10FERECRznSocRecep, AV11FERECDirRecep, AV12FERECCiudadRecep, AV13FERECDeptoRecep, AV14FERECPaisRecep, AV15FEFacturaIdUnico, AV16FETOTTpoMoneda});
